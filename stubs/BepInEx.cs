@@ -52,6 +52,7 @@ namespace BepInEx.Configuration
         {
             this.path = path;
             data = File.Exists(path) ? new FileIniDataParser().ReadFile(path) : new IniData();
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
         }
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
@@ -62,7 +63,6 @@ namespace BepInEx.Configuration
             if (text != null) entry.Value = (T)(typeof(T).IsEnum ? Enum.Parse(typeof(T), text) : Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture));
             data[section][key] = Convert.ToString(entry.Value, CultureInfo.InvariantCulture);
             data[section].GetKeyData(key).Comments = new List<string> { description };
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
             new FileIniDataParser().WriteFile(path, data);
             return entry;
         }

@@ -56,8 +56,9 @@ public class ReplantTests
     [Fact]
     public void LoadWritesEverySettingThenAPickReplantsTheFirstPlantAfterTheUsersDelay()
     {
+        string file = File.ReadAllText("BepInEx/config/MassReplant.cfg");
         foreach (string line in new string[] { "Enabled = True", "SkipKey = LeftAlt", "ReplantDelay = 0.5", "WaitForSeeds = 4", "Log every replant." })
-            Assert.Contains(line, File.ReadAllText("BepInEx/config/MassReplant.cfg"));
+            Assert.Contains(line, file);
         Pick(1f);
         Assert.Equal(0, Planted(0.45f));
         Assert.Equal(1, Planted(0.1f));
