@@ -12,7 +12,7 @@ namespace MassReplant
     // The replant is deferred: it waits a moment (ReplantDelay) after the pick, so the pick interaction
     // can finish first. Each crop prefab is mapped to the plant piece that grows it.
     // Hold LeftAlt to harvest without replanting.
-    [BepInPlugin("MassReplant", "MassReplant", "1.0.0")]
+    [BepInPlugin(Guid, "MassReplant", "1.0.0")]
     public class MassReplantPlugin : BaseUnityPlugin
     {
         public const string Guid = "MassReplant";
